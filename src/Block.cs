@@ -31,6 +31,7 @@ public class Block : MonoBehaviour
 		GREEN,
 		YELLOW,
 		JOKER,
+		BASE,
 	}
 
 	private bool m_CanTouch = true;

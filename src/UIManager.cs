@@ -29,6 +29,7 @@ public class UIManager : MonoBehaviour
     [SerializeField] private TextMeshProUGUI m_SpeedText;
     [SerializeField] private GameObject m_SpeedUpText;
     [SerializeField] private TextMeshProUGUI m_OnlineScoreText;
+    [SerializeField] private string m_ScoreServerUrl = "https://scores.example/ld49/index.php";
     private float m_CurrentSpeed = 1f;
     private float m_BounceAdditionalTime = 1f;
     private bool m_ScoreIsUpdating = false;
@@ -133,7 +134,7 @@ public class UIManager : MonoBehaviour
     }
     private IEnumerator UpdateOnlineScoreText()
     {
-        UnityWebRequest webRequest = UnityWebRequest.Get("https://scores.example/ld49/index.php");
+        UnityWebRequest webRequest = UnityWebRequest.Get(m_ScoreServerUrl);
         yield return webRequest.SendWebRequest();
         m_OnlineScoreText.text = webRequest.downloadHandler.text;
     }
@@ -171,7 +172,7 @@ public class UIManager : MonoBehaviour
     }
     private IEnumerator NetSend()
     {
-        string url = "https://scores.example/ld49/index.php?name=" + UnityWebRequest.EscapeURL(PlayerPrefs.GetString("PlayerName")) + "&score=" + m_Score.ToString();
+        string url = m_ScoreServerUrl + "?name=" + UnityWebRequest.EscapeURL(PlayerPrefs.GetString("PlayerName")) + "&score=" + m_Score.ToString();
         if (PlayerPrefs.HasKey("OnlineID"))
         {
             // The stored ID from a previous send is passed back so the server can tie scores to
