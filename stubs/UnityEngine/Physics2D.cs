@@ -75,6 +75,7 @@ namespace UnityEngine
     public struct LayerMask
     {
         public static int NameToLayer(string layerName) => System.Array.IndexOf(Engine.LayerNames, layerName);
+        public static string LayerToName(int layer) => Engine.LayerNames[layer] ?? "";
 
         public static int GetMask(params string[] layerNames) =>
             layerNames.Select(NameToLayer).Where(l => l >= 0).Aggregate(0, (mask, l) => mask | (1 << l));
