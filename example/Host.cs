@@ -39,6 +39,7 @@ public static class Host
         InputSystem.AddDevice<DualShockGamepad>();
         SceneManager.LoadScene(scene);
         Engine.Step(0f);
+        Engine.Step();
     }
 
     /// <summary>Carries out one command; returns what it prints, if anything.</summary>

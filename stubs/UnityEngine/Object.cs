@@ -58,7 +58,8 @@ namespace UnityEngine
         {
             this.name = name;
             Type transformType = components.Contains(typeof(RectTransform)) ? typeof(RectTransform) : typeof(Transform);
-            m_Transform = (Transform)AddComponent(transformType);
+            m_Transform = (Transform)Activator.CreateInstance(transformType);
+            Attach(m_Transform);
             Engine.Objects.Add(this);
             foreach (Type type in components.Where(t => t != transformType))
             {
