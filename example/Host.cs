@@ -80,16 +80,16 @@ public static class Host
                 InputSystem.QueueStateEvent(Keyboard.current, new KeyboardState(s_Keys.ToArray()));
                 return null;
             case "click":
-                Find(arg)?.GetComponent<Button>()?.OnSubmit(new BaseEventData(EventSystem.current));
+                Find<Button>(arg).OnSubmit(new BaseEventData(EventSystem.current));
                 return null;
             case "type":
-                Find(arg).GetComponent<TMP_InputField>().text = rest;
+                Find<TMP_InputField>(arg).text = rest;
                 return null;
             case "slide":
-                Find(arg).GetComponent<Slider>().value = float.Parse(rest, CultureInfo.InvariantCulture);
+                Find<Slider>(arg).value = float.Parse(rest, CultureInfo.InvariantCulture);
                 return null;
             case "send":
-                Find(arg).SendMessage(rest);
+                Find<Transform>(arg).gameObject.SendMessage(rest);
                 return null;
             case "show":
                 return Show();
@@ -101,10 +101,10 @@ public static class Host
         }
     }
 
-    /// <summary>The live object of that name, active ones first.</summary>
-    public static GameObject Find(string name) =>
-        Engine.AllObjects.Where(o => o.name == name).OrderByDescending(o => o.activeInHierarchy).FirstOrDefault()
-        ?? throw new ArgumentException("no object named " + name);
+    /// <summary>The component T of the live object of that name that has one, active objects first.</summary>
+    public static T Find<T>(string name) =>
+        Engine.AllObjects.Where(o => o.name == name && o.GetComponent<T>() != null).OrderByDescending(o => o.activeInHierarchy)
+            .Select(o => o.GetComponent<T>()).FirstOrDefault() ?? throw new ArgumentException("no " + typeof(T).Name + " on an object named " + name);
 
     /// <summary>The game state and every active object with the state of its components.</summary>
     public static string Show()

@@ -12,7 +12,14 @@ public static class Program
         string line;
         while (!Host.Quit && (line = Console.ReadLine()) != null)
         {
-            Console.Write(Host.Execute(line));
+            try
+            {
+                Console.Write(Host.Execute(line));
+            }
+            catch (Exception e) when (e is ArgumentException || e is FormatException || e is IndexOutOfRangeException)
+            {
+                Console.WriteLine(e.Message);
+            }
         }
     }
 }
