@@ -45,10 +45,11 @@ public class MenuTests : SceneTest
         Run("key escape down; frames 1; key escape up; frames 1");
         Assert.Equal(GameState.InMenu, State);
 
-        Run("click Start; frames 30; " + StompBlues.Replace("frames 40", "frames 5") + "; key escape down; frames 1; key escape up; frames 120");
+        Run("click Start; frames 30; " + StompBlues.Replace("frames 50", "frames 47") + "; key escape down; frames 1; key escape up; frames 120");
         Assert.Equal(GameState.InPause, State);
         Assert.True(Active("Pause"));
         Assert.Equal(0f, Time.timeScale);
+        Assert.True(Count("feedback Block Hit") > 0);
         Assert.Equal(0, Count("feedback Block Fall"));
 
         Run("click Resume; frames 40");

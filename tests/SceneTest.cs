@@ -19,7 +19,7 @@ public abstract class SceneTest : IDisposable
     protected static readonly int Port = FreePort();
 
     /// <summary>Hops onto the three blue blocks from the start and walks across them.</summary>
-    protected const string StompBlues = "key right down; frames 10; key space down; frames 2; key space up; frames 40; key right up";
+    protected const string StompBlues = "key right down; frames 11; key space down; frames 2; key space up; frames 50; key right up";
 
     protected readonly List<string> Log = new List<string>();
 

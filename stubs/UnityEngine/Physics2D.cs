@@ -53,11 +53,14 @@ namespace UnityEngine
         internal override Vector2 Size => size;
     }
 
-    /// <summary>Treated as the square around the circle.</summary>
+    /// <summary>
+    /// Treated as a box one radius wide and two tall: the middle of the circle, the part that can
+    /// rest on a ledge (a round body slides off a corner).
+    /// </summary>
     public class CircleCollider2D : Collider2D
     {
         public float radius = 0.5f;
-        internal override Vector2 Size => new Vector2(radius * 2f, radius * 2f);
+        internal override Vector2 Size => new Vector2(radius, radius * 2f);
     }
 
     public class Collision2D
