@@ -21,6 +21,12 @@ public abstract class SceneTest : IDisposable
     /// <summary>Hops onto the three blue blocks from the start and walks across them.</summary>
     protected const string StompBlues = "key right down; frames 11; key space down; frames 2; key space up; frames 50; key right up";
 
+    /// <summary>Hops onto the joker and two reds from the start and walks across them.</summary>
+    protected const string StompReds = "key left down; frames 11; key space down; frames 2; key space up; frames 50; key left up";
+
+    /// <summary>Two matches within five seconds: the joker and reds, then the blues.</summary>
+    protected const string Chain = StompReds + "; frames 40; key right down; frames 65; key space down; frames 2; key space up; frames 50; key right up";
+
     protected readonly List<string> Log = new List<string>();
 
     static SceneTest()
@@ -71,6 +77,16 @@ public abstract class SceneTest : IDisposable
         target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(target);
 
     protected static GameState State => GameManager.Instance.GetGameState();
+
+    /// <summary>Runs frames until the condition holds, at most the given number.</summary>
+    protected static void Until(System.Func<bool> condition, int frames = 1200)
+    {
+        for (int i = 0; i < frames && !condition(); i++)
+        {
+            Run("frames 1");
+        }
+        Assert.True(condition());
+    }
 
     protected int Count(string line) => Log.Count(l => l == line);
 
