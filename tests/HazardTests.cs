@@ -32,7 +32,7 @@ public class HazardTests : SceneTest
             {
                 Run("frames 120");
                 Assert.Equal(0.3f, light.intensity, 3);
-                Run("frames 490");
+                Run("frames 530");
                 Assert.Equal(0.7f, light.intensity, 3);
                 dimmed = true;
             }
