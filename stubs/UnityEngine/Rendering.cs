@@ -57,6 +57,8 @@ namespace UnityEngine
         public void SetFloat(string name, float value) => m_Properties[name] = value;
         public void SetTextureOffset(string name, Vector2 value) => m_Properties[name + "_ST"] = value;
         public void EnableKeyword(string keyword) => m_Keywords.Add(keyword);
+        public float GetFloat(string name) => m_Properties.TryGetValue(name, out object v) ? (float)v : 0f;
+        public Vector2 GetTextureOffset(string name) => m_Properties.TryGetValue(name + "_ST", out object v) ? (Vector2)v : Vector2.zero;
 
         public override string ToString() =>
             name + string.Concat(m_Keywords.Select(k => " " + k)) + string.Concat(m_Properties.Select(p => " " + p.Key + "=" + p.Value));
