@@ -12,9 +12,9 @@ public class FollowerTests : SceneTest
         Assert.True(cameraY > 34f);
         Assert.Equal(40f + (cameraY - 33.5f) * 0.5f, Get<Transform>("Background").position.y, 1);
         Assert.Equal(cameraY * (0.01f + 0.0155f), Get<SpriteRenderer>("Foreground").material.GetTextureOffset("_MainTex").y, 3);
-        float inter = Get<Camera>("Main Camera").WorldToViewportPoint(new Vector3(-9f, 38f)).y - 0.5f;
         Transform pillar = Get<Transform>("Pillar");
-        Assert.Equal(38f - inter * 0.4f, pillar.position.y, 1);
+        float inter = (38f - pillar.position.y) / 0.4f;
+        Assert.Equal(Get<Camera>("Main Camera").WorldToViewportPoint(pillar.position).y - 0.5f, inter, 1);
         Assert.Equal((45f * inter + 360f) % 360f, pillar.eulerAngles.x, 1);
         Assert.Equal(Get<Camera>("Main Camera").orthographicSize, Get<Camera>("Background Camera").orthographicSize);
         Assert.Equal(Time.time / 20f, Shader.GetGlobalFloat("globalUnscaledTime"), 3);
