@@ -23,19 +23,23 @@ public class WellTests : SceneTest
         Assert.Equal(0.072f, Get<Camera>("Block Camera").rect.height, 3);
     }
 
+    /// <summary>A fallen block dropped into the well above the given column, as the detector hands it on.</summary>
+    private static Block Drop(Block block, float x)
+    {
+        block.GetComponent<Rigidbody2D>().isKinematic = false;
+        block.gameObject.layer = Constants.LAYER_BLOC_FALL;
+        block.transform.position = new Vector3(x, 15f);
+        Match3Controller.Instance.AddBlock(block);
+        Run("frames 120");
+        return block;
+    }
+
     [Fact]
     public void ANewBlockTakesItsColumnAboveTheStack()
     {
         Run("click Start; frames 2");
-        foreach (string name in new[] { "Block YELLOW", "Block GREEN ground-pound" })
-        {
-            Block block = Get<Block>(name);
-            block.GetComponent<Rigidbody2D>().isKinematic = false;
-            block.gameObject.layer = Constants.LAYER_BLOC_FALL;
-            block.transform.position = new Vector3(3.2f, 15f);
-            Match3Controller.Instance.AddBlock(block);
-            Run("frames 120");
-        }
+        Drop(Get<Block>("Block YELLOW"), 3.2f);
+        Drop(Get<Block>("Block GREEN ground-pound"), 3.2f);
         Assert.Equal(new Vector3(3.5f, 1.5f), Get<Transform>("Block YELLOW").position);
         Assert.Equal(new Vector3(3.5f, 2.5f), Get<Transform>("Block GREEN ground-pound").position);
         Assert.Equal(Host.Find<Transform>("Blocks"), Get<Transform>("Block YELLOW").parent);
@@ -74,7 +78,24 @@ public class WellTests : SceneTest
         Assert.Equal(1, Log.Count(l => l.StartsWith("feedback") && l.EndsWith("Hazard")));
         Assert.StartsWith("OK ! +", Text("Combo Popup(Clone)"));
         Assert.Equal(1, Match3Controller.Instance.GetChainCount());
-        Assert.Equal(4, Count("feedback Block BLUE") + Count("feedback Block RED") + Count("feedback Block JOKER") - 2);
+        Assert.Equal(new[] { 1, 2, 3 }, new[] { Count("feedback Block JOKER"), Count("feedback Block RED"), Count("feedback Block BLUE") });
+    }
+
+    [Fact]
+    public void AMatchFloodsIntoEveryTouchingBlockOfItsKind()
+    {
+        Run("click Start; frames 2");
+        Block[] blues = Engine.AllObjects.Where(o => o.name == "Block BLUE" && o.activeInHierarchy).Select(o => o.GetComponent<Block>()).ToArray();
+        Drop(Get<Block>("Block JOKER"), 3.5f);
+        Drop(blues[0], 3.5f);
+        Assert.Equal(2.5f, blues[0].transform.position.y, 3);
+        Drop(blues[1], 2.5f);
+        Drop(blues[2], 4.5f);
+        Until(() => Count("feedback Success") > 0);
+        Run("frames 40");
+        Assert.Equal(1, Count("feedback Success"));
+        Assert.Equal(3, Count("feedback Block BLUE"));
+        Assert.Equal(1, Count("feedback Block JOKER"));
     }
 
     [Fact]
