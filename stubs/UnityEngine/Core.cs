@@ -13,14 +13,12 @@ namespace UnityEngine
     {
         public static float timeScale = 1f;
         public static float deltaTime { get; internal set; }
-        public static float unscaledDeltaTime { get; private set; }
         public static float time { get; private set; }
         public static float unscaledTime { get; private set; }
         public static float fixedDeltaTime => 0.02f;
 
         internal static void Advance(float dt)
         {
-            unscaledDeltaTime = dt;
             deltaTime = dt * timeScale;
             time += deltaTime;
             unscaledTime += dt;
@@ -29,7 +27,7 @@ namespace UnityEngine
         internal static void Reset()
         {
             timeScale = 1f;
-            time = unscaledTime = deltaTime = unscaledDeltaTime = 0f;
+            time = unscaledTime = deltaTime = 0f;
         }
     }
 

@@ -9,7 +9,7 @@ namespace UnityEngine.InputSystem
 {
     public enum Key { Space, Escape, LeftArrow, RightArrow, UpArrow, DownArrow, A, D, W, S, Q }
 
-    public enum InputActionType { Value, Button, PassThrough }
+    public enum InputActionType { Value, Button }
 
     public enum InputActionPhase { Disabled, Waiting, Started, Performed, Canceled }
 
@@ -122,7 +122,6 @@ namespace UnityEngine.InputSystem
 
         public InputAction(string name = null, InputActionType type = InputActionType.Value, string binding = null)
         {
-            this.name = name;
             m_Type = type;
             if (binding != null)
             {
@@ -130,8 +129,6 @@ namespace UnityEngine.InputSystem
             }
         }
 
-        public string name { get; }
-        public InputActionPhase phase { get; private set; } = InputActionPhase.Disabled;
         public event Action<CallbackContext> started;
         public event Action<CallbackContext> performed;
         public event Action<CallbackContext> canceled;
@@ -163,7 +160,6 @@ namespace UnityEngine.InputSystem
             if (!m_Enabled)
             {
                 m_Enabled = true;
-                phase = InputActionPhase.Waiting;
                 InputSystem.s_Enabled.Add(this);
             }
         }
@@ -216,13 +212,11 @@ namespace UnityEngine.InputSystem
             else
             {
                 Fire(canceled, InputActionPhase.Canceled);
-                phase = InputActionPhase.Waiting;
             }
         }
 
         private void Fire(Action<CallbackContext> callback, InputActionPhase newPhase)
         {
-            phase = newPhase;
             try
             {
                 callback?.Invoke(new CallbackContext { action = this, phase = newPhase });
@@ -238,9 +232,7 @@ namespace UnityEngine.InputSystem
     {
         private readonly List<InputAction> m_Actions = new List<InputAction>();
 
-        public InputActionMap(string name = null) => this.name = name;
-
-        public string name { get; }
+        public InputActionMap(string name = null) { }
 
         public InputAction AddAction(string name, InputActionType type = InputActionType.Value, string binding = null)
         {

@@ -73,12 +73,11 @@ namespace UnityEngine
     public class Renderer : Component
     {
         public bool enabled = true;
-        public Material sharedMaterial;
         [System.NonSerialized] private Material m_Instance;
         [System.NonSerialized] private MaterialPropertyBlock m_Block;
 
-        /// <summary>This renderer's own copy of the shared material, made on first use.</summary>
-        public Material material => m_Instance ??= new Material(sharedMaterial ?? new Material(Shader.Find("Sprites-Default")));
+        /// <summary>This renderer's own material instance, made on first use.</summary>
+        public Material material => m_Instance ??= new Material(Shader.Find("Sprites-Default"));
 
         public void GetPropertyBlock(MaterialPropertyBlock properties) { }
         public void SetPropertyBlock(MaterialPropertyBlock properties) => m_Block = properties;
