@@ -25,8 +25,11 @@ public class MenuTests : SceneTest
     [Fact]
     public void MenuFreezesScaledTimeUntilStart()
     {
+        Block block = Get<Block>("Block YELLOW");
+        Match3Controller.Instance.AddBlock(block);
         HazardManager.Instance.StartHazard();
         Run("frames 700");
+        Assert.False(block.IsOnMatch3());
         Assert.Equal(0.7f, Get<UnityEngine.Experimental.Rendering.Universal.Light2D>("Main Light").intensity, 3);
         Assert.NotNull(Field(HazardManager.Instance, "m_CurrentHazard"));
 
@@ -35,7 +38,9 @@ public class MenuTests : SceneTest
         Assert.Equal(1f, Time.timeScale);
         Assert.True(Active("InGame"));
         Assert.False(Active("MainMenu"));
-        Run("frames 600");
+        Run("frames 70");
+        Assert.True(block.IsOnMatch3());
+        Run("frames 530");
         Assert.Null(Field(HazardManager.Instance, "m_CurrentHazard") as UnityEngine.Object);
     }
 

@@ -156,18 +156,18 @@ namespace UnityEngine
 
         internal static void Wake(Component component)
         {
-            if (component is MonoBehaviour mb && !mb.m_Awoken && !mb.m_Destroyed)
+            if (!(component is MonoBehaviour mb) || mb.m_Destroyed)
+            {
+                return;
+            }
+            if (!mb.m_Awoken)
             {
                 mb.m_Awoken = true;
                 Call(mb, "Awake");
-                if (mb.enabled && mb.gameObject.activeInHierarchy)
-                {
-                    Call(mb, "OnEnable");
-                }
             }
-            else if (component is MonoBehaviour awake && awake.enabled)
+            if (mb.enabled && mb.gameObject.activeInHierarchy)
             {
-                Call(awake, "OnEnable");
+                Call(mb, "OnEnable");
             }
         }
 

@@ -98,7 +98,7 @@ namespace UnityEngine
 
     public class Animator : Behaviour
     {
-        internal readonly SortedDictionary<string, object> m_Parameters = new SortedDictionary<string, object>();
+        [System.NonSerialized] internal readonly SortedDictionary<string, object> m_Parameters = new SortedDictionary<string, object>();
 
         public void SetBool(string name, bool value) => m_Parameters[name] = value;
         public void SetFloat(string name, float value) => m_Parameters[name] = value;
