@@ -193,10 +193,16 @@ namespace UnityEngine
                 }
                 else
                 {
-                    StopCoroutines(c => c.m_Owner == mb);
-                    s_Invokes.RemoveAll(i => i.owner == mb);
+                    Halt(mb);
                 }
             }
+        }
+
+        /// <summary>Stops the behaviour's coroutines and pending invokes.</summary>
+        private static void Halt(MonoBehaviour mb)
+        {
+            StopCoroutines(c => c.m_Owner == mb);
+            s_Invokes.RemoveAll(i => i.owner == mb);
         }
 
         internal static T Instantiate<T>(T original, Action<Transform> place) where T : Object
@@ -214,7 +220,7 @@ namespace UnityEngine
             {
                 foreach (Transform t in copy.transform.Hierarchy().Where(t => t.gameObject.activeInHierarchy).ToList())
                 {
-                    t.gameObject.m_Components.ToList().ForEach(Wake);
+                    ActivationChanged(t.gameObject, true);
                 }
             }
             return (T)map[original];
@@ -264,8 +270,7 @@ namespace UnityEngine
             Components.Remove(c);
             if (c is MonoBehaviour mb)
             {
-                StopCoroutines(co => co.m_Owner == mb);
-                s_Invokes.RemoveAll(i => i.owner == mb);
+                Halt(mb);
             }
         }
 
