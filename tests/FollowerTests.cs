@@ -29,8 +29,8 @@ public class DemoTests : SceneTest
         Host.Boot(1);
         Assert.Equal("Demo", SceneManager.GetActiveScene().name);
         Run("key right down; key up down; frames 30; key right up; key up up");
-        Vector3 body = Get<Transform>("Camera Body").position;
-        Assert.True(body.x > 0f && body.y > 0f);
+        Vector3 camera = Get<Transform>("Main Camera").position;
+        Assert.True(camera.x > 0f && camera.y > 0f && camera.z == -10f);
         Assert.InRange(Get<Transform>("Random Z").position.z, -1f, 1f);
         Assert.NotEqual(0f, Get<Transform>("Random Z").position.z);
 

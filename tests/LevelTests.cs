@@ -66,18 +66,17 @@ public class LevelTests : SceneTest
     }
 
     [Fact]
-    public void TheCastleBrightensInsideDimsOutsideAndItsExitRestoresTheLight()
+    public void ClimbingPastTheCastleBrightensInsideDimsOnLeavingAndItsExitRestoresTheLight()
     {
         Light2D light = Get<Light2D>("Main Light");
-        Run("click Start; frames 2");
-        MovePlayer(9.75f, 37f, 10);
-        Assert.True(light.intensity > 0.7f && light.intensity < 1f);
-        Run("frames 20");
+        Run("click Start; frames 30; key right down; frames 11; key space down; frames 2; key space up; frames 94");
+        Run("key space down; frames 12; key space up; frames 20");
         Assert.Equal(1f, light.intensity);
-        MovePlayer(0f, 37.5f, 60);
+        Run("key right up; key left down; frames 60; key space down; frames 12; key space up; frames 30");
         Assert.Equal(0.7f, light.intensity, 3);
+        Assert.Contains("Castle Exit", Children("Level1"));
 
-        MovePlayer(11f, 41f, 60);
+        Run("key left up; key right down; key space down; frames 12; key space up; frames 30");
         Assert.Equal(1f, light.intensity);
         Assert.DoesNotContain("Castle Exit", Children("Level1"));
     }
