@@ -69,7 +69,7 @@ public class LevelTests : SceneTest
     public void ClimbingPastTheCastleBrightensInsideDimsOnLeavingAndItsExitRestoresTheLight()
     {
         Light2D light = Get<Light2D>("Main Light");
-        Run("click Start; frames 30; key right down; frames 11; key space down; frames 2; key space up; frames 94");
+        Run("click Start; frames 30; " + StompBlues + "; key right down; frames 44");
         Run("key space down; frames 12; key space up; frames 20");
         Assert.Equal(1f, light.intensity);
         Run("key right up; key left down; frames 60; key space down; frames 12; key space up; frames 30");
