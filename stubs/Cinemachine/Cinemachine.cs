@@ -21,7 +21,7 @@ namespace Cinemachine
         internal static void UpdateBrain()
         {
             Camera main = Camera.main;
-            foreach (CinemachineVirtualCamera vcam in Engine.AllObjects.SelectMany(o => o.GetComponents<CinemachineVirtualCamera>()).Where(v => v.isActiveAndEnabled))
+            foreach (CinemachineVirtualCamera vcam in Engine.Components.OfType<CinemachineVirtualCamera>().Where(v => v.isActiveAndEnabled).ToList())
             {
                 if (vcam.Follow != null)
                 {

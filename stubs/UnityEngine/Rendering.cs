@@ -74,13 +74,12 @@ namespace UnityEngine
     {
         public bool enabled = true;
         [System.NonSerialized] private Material m_Instance;
-        [System.NonSerialized] private MaterialPropertyBlock m_Block;
 
         /// <summary>This renderer's own material instance, made on first use.</summary>
         public Material material => m_Instance ??= new Material(Shader.Find("Sprites-Default"));
 
         public void GetPropertyBlock(MaterialPropertyBlock properties) { }
-        public void SetPropertyBlock(MaterialPropertyBlock properties) => m_Block = properties;
+        public void SetPropertyBlock(MaterialPropertyBlock properties) { }
     }
 
     public class SpriteRenderer : Renderer

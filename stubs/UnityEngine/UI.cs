@@ -13,7 +13,7 @@ namespace UnityEngine.Events
     {
         private readonly List<UnityAction> m_Listeners = new List<UnityAction>();
         public void AddListener(UnityAction call) => m_Listeners.Add(call);
-        public void Invoke() => m_Listeners.ToArray().ToList().ForEach(l => l());
+        public void Invoke() => m_Listeners.ToList().ForEach(l => l());
     }
 
     public class UnityEvent<T0>
