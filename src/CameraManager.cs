@@ -246,7 +246,7 @@ public class CameraManager : MonoBehaviour
             m_IsScrolling = true;
         }
 
-		if(m_RotationHazard)
+		if(m_RotationHazard && m_VirtualCamera != null)
         {
 			// Tilt follows player x, reaching its 5 degree limit at x equal to ±5.
 			float z = Mathf.Clamp(PlayerControl.Instance.transform.position.x / 5f, -1f, 1f) * 5f;
@@ -259,7 +259,7 @@ public class CameraManager : MonoBehaviour
         }
         else
         {
-			if(m_VirtualCamera.transform.rotation != Quaternion.identity)
+			if(m_VirtualCamera != null && m_VirtualCamera.transform.rotation != Quaternion.identity)
 			{
                 m_VirtualCamera.transform.rotation = Quaternion.Slerp(m_VirtualCamera.transform.rotation, Quaternion.identity, Time.deltaTime);
 				foreach(var item in m_VirtualCamera.GetComponentsInChildren<SpriteRenderer>())

@@ -55,10 +55,11 @@ public class HazardManager : MonoBehaviour
 
     public void StopHazard()
     {
+        CancelInvoke("StopHazard");
         if(m_CurrentHazard != null)
         {
             // Clearing the current hazard lets the next StartHazard pick a new one.
-            m_CurrentHazard.ResumeFeedbacks();
+            m_CurrentHazard.StopFeedbacks();
             m_CurrentHazard = null;
         }
     }

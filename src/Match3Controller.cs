@@ -139,9 +139,9 @@ public class Match3Controller : MonoBehaviour
     {
         int CurrentHeightIndex = 0;
         bool hightFind = false;
-        for (int y = 0; y < m_GridSize.y-1; y++)
+        for (int y = 0; y < m_GridSize.y; y++)
         {
-            for (int x = 0;x < m_GridSize.x - 1 && !hightFind;x++)
+            for (int x = 0;x < m_GridSize.x && !hightFind;x++)
             {
                 ContactPoint2D[] contacts = new ContactPoint2D[5];
                 if (m_BlockArray[x, y] != null)
@@ -252,10 +252,10 @@ public class Match3Controller : MonoBehaviour
         //  Check Horizontal
         int currentFuseCount = 0;
         Block currentBlock = null;
-        for (int y = 0; y < m_GridSize.y-1; y++)
+        for (int y = 0; y < m_GridSize.y; y++)
         {
             currentBlock = null;
-            for (int x = 0; x < m_GridSize.x-1; x++)
+            for (int x = 0; x < m_GridSize.x; x++)
             {
                 Block lookingBlock = m_BlockArray[x, y];
                 if (currentBlock == null)
@@ -285,10 +285,10 @@ public class Match3Controller : MonoBehaviour
         }
 
         //  Check Vertical
-        for (int x = 0; x < m_GridSize.x-1; x++)
+        for (int x = 0; x < m_GridSize.x; x++)
         {
             currentBlock = null;
-            for (int y = 0; y < m_GridSize.y-1; y++)
+            for (int y = 0; y < m_GridSize.y; y++)
             {
                 Block lookingBlock = m_BlockArray[x, y];
                 if (currentBlock == null)

@@ -120,6 +120,7 @@ public class MovementController : MonoBehaviour
         if (Mathf.Abs(X) <= 0.1f)
         {
             m_IsStopping = true;
+            CancelInvoke("EnableRun");
             if (m_IsRunning)
             {
                 m_HorizontalVelocity = Mathf.Lerp(m_HorizontalVelocity, 0, Time.deltaTime / m_TimeToStopRun);
@@ -142,6 +143,7 @@ public class MovementController : MonoBehaviour
             if (Mathf.Abs(m_HorizontalVelocity) < Mathf.Abs(X * m_WalkSpeed) || Mathf.Sign(m_HorizontalVelocity) != Mathf.Sign(X))
             {
                 m_IsRunning = false;
+                CancelInvoke("EnableRun");
                 m_HorizontalVelocity += X * m_WalkSpeed * (Time.deltaTime / m_TimeToReachFullWalkSpeed) * (m_OnGround ? 1f : m_AirControl);
                 if ((Mathf.Sign(X) > 0f && m_HorizontalVelocity >= X * m_WalkSpeed) || (Mathf.Sign(X) < 0f && m_HorizontalVelocity <= X * m_WalkSpeed))
                 {

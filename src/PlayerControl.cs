@@ -38,6 +38,12 @@ public class PlayerControl : MonoBehaviour, PlayerInput.IPlayerActions
         m_ControlInput.Player.Enable();
     }
 
+    private void OnDisable()
+    {
+        // The instance made by OnEnable stops here, so a disabled player no longer reacts.
+        m_ControlInput.Disable();
+    }
+
     private void Awake()
     {
         // The last PlayerControl to wake becomes Instance; other scripts expect exactly one in the

@@ -35,6 +35,11 @@ public class PlayerInput
         m_Player.Enable();
     }
 
+    public void Disable()
+    {
+        m_Player.Disable();
+    }
+
     public PlayerActions Player => new PlayerActions(this);
 
     public struct PlayerActions

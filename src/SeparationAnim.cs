@@ -27,6 +27,12 @@ public class SeparationAnim : MonoBehaviour
         m_Image.material = m_Material;
     }
 
+    private void OnDestroy()
+    {
+        // The clone made in Start belongs to this object alone.
+        Destroy(m_Material);
+    }
+
     // Update is called once per frame
     void Update()
     {

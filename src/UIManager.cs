@@ -134,9 +134,13 @@ public class UIManager : MonoBehaviour
     }
     private IEnumerator UpdateOnlineScoreText()
     {
-        UnityWebRequest webRequest = UnityWebRequest.Get(m_ScoreServerUrl);
+        using UnityWebRequest webRequest = UnityWebRequest.Get(m_ScoreServerUrl);
         yield return webRequest.SendWebRequest();
-        m_OnlineScoreText.text = webRequest.downloadHandler.text;
+        // A failed request keeps the scores already shown.
+        if (webRequest.result == UnityWebRequest.Result.Success)
+        {
+            m_OnlineScoreText.text = webRequest.downloadHandler.text;
+        }
     }
     public void SendScore()
     {
@@ -180,12 +184,18 @@ public class UIManager : MonoBehaviour
             url += "&id=" + PlayerPrefs.GetInt("OnlineID").ToString();
         }
         Debug.Log(url);
-        UnityWebRequest webRequest = UnityWebRequest.Get(url);
+        using UnityWebRequest webRequest = UnityWebRequest.Get(url);
         yield return webRequest.SendWebRequest();
         Debug.Log(webRequest.downloadHandler.text);
-        // The response body must be an integer ID; any other text makes int.Parse throw and the
-        // coroutine stops before "Submitted!".
-        PlayerPrefs.SetInt("OnlineID", int.Parse(webRequest.downloadHandler.text));
+        // The response body must be an integer ID; on any other answer the button is offered
+        // again, as after a game over.
+        if (!int.TryParse(webRequest.downloadHandler.text, out int onlineID))
+        {
+            m_SendScoreButton.GetComponentInChildren<TextMeshProUGUI>().text = "Send Score";
+            m_SendScoreButton.interactable = true;
+            yield break;
+        }
+        PlayerPrefs.SetInt("OnlineID", onlineID);
         m_SendScoreButton.GetComponentInChildren<TextMeshProUGUI>().text = "Submitted!";
         StartCoroutine(UpdateOnlineScoreText());
     }
@@ -243,6 +253,8 @@ public class UIManager : MonoBehaviour
         // the count.
         if (!m_ScoreIsUpdating)
         {
+            // No count is running, so a retry's stop request has nothing left to stop.
+            m_RestartOnGoing = false;
             m_ScoreIsUpdating = true;
             StartCoroutine(UpdateScoreCoroutine(oldScore));
         }

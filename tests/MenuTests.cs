@@ -61,6 +61,15 @@ public class MenuTests : SceneTest
         Assert.Equal(GameState.InPlay, State);
         Assert.False(Active("Pause"));
         Assert.True(Count("feedback Block Fall") > 0);
+
+        // A disabled player ignores the key; enabled again, one press is one toggle.
+        GameObject player = Get<Transform>("Player").gameObject;
+        player.SetActive(false);
+        Run("key escape down; frames 1; key escape up; frames 1");
+        Assert.Equal(GameState.InPlay, State);
+        player.SetActive(true);
+        Run("key escape down; frames 1; key escape up; frames 1");
+        Assert.Equal(GameState.InPause, State);
     }
 
     [Fact]

@@ -29,7 +29,9 @@ public class PlayerTests : SceneTest
         Run("frames 60");
         Assert.Contains("IsRunning=True", Animator);
 
-        Run("key left up; frames 30");
+        Run("key left up; frames 30; key right down; frames 30; key right up; frames 6; key right down; frames 30");
+        Assert.Contains("IsRunning=False", Animator);
+        Run("frames 30; key right up; frames 30");
         Assert.Contains("OnGround=True", Animator);
         float shortJump = Peak("key space down; frames 2; key space up", 60);
         float fullJump = Peak("key space down", 60);

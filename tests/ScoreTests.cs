@@ -46,7 +46,7 @@ public class ScoreTests : SceneTest
         Run("click Start; frames 2");
         UIManager.Instance.DisplayGameOver();
         Run("frames 61; click SendScore; frames 2");
-        Assert.Equal("Sending...", ButtonLabel);
+        Assert.Equal("Send Score", ButtonLabel);
         Assert.Equal("", Text("OnlineScores"));
         Assert.False(PlayerPrefs.HasKey("OnlineID"));
         Run("click Retry; frames 20");

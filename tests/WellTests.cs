@@ -15,7 +15,7 @@ public class WellTests : SceneTest
         Assert.All(WellBlocks, b =>
         {
             Assert.Equal(Constants.LAYER_MATCH3, b.gameObject.layer);
-            Assert.Equal(1.5f, b.position.y, 3);
+            Assert.Equal(0.5f, b.position.y, 3);
             Assert.Equal(0f, b.GetComponent<Rigidbody2D>().velocity.y);
         });
         Assert.Equal(1, Count("feedback Line Added"));
@@ -24,13 +24,13 @@ public class WellTests : SceneTest
     }
 
     /// <summary>A fallen block dropped into the well above the given column, as the detector hands it on.</summary>
-    private static Block Drop(Block block, float x)
+    private static Block Drop(Block block, float x, int frames = 120)
     {
         block.GetComponent<Rigidbody2D>().isKinematic = false;
         block.gameObject.layer = Constants.LAYER_BLOC_FALL;
         block.transform.position = new Vector3(x, 15f);
         Match3Controller.Instance.AddBlock(block);
-        Run("frames 120");
+        Run("frames " + frames);
         return block;
     }
 
@@ -39,9 +39,12 @@ public class WellTests : SceneTest
     {
         Run("click Start; frames 2");
         Drop(Get<Block>("Block YELLOW"), 3.2f);
-        Drop(Get<Block>("Block GREEN ground-pound"), 3.2f);
-        Assert.Equal(new Vector3(3.5f, 1.5f), Get<Transform>("Block YELLOW").position);
-        Assert.Equal(new Vector3(3.5f, 2.5f), Get<Transform>("Block GREEN ground-pound").position);
+        Block green = Drop(Get<Block>("Block GREEN ground-pound"), 3.2f, 0);
+        Until(green.IsOnMatch3);
+        Assert.Equal(new Vector3(3.5f, 1.5f), green.transform.position);
+        Run("frames 60");
+        Assert.Equal(new Vector3(3.5f, 0.5f), Get<Transform>("Block YELLOW").position);
+        Assert.Equal(new Vector3(3.5f, 1.5f), green.transform.position);
         Assert.Equal(Host.Find<Transform>("Blocks"), Get<Transform>("Block YELLOW").parent);
     }
 
@@ -88,7 +91,7 @@ public class WellTests : SceneTest
         Block[] blues = Engine.AllObjects.Where(o => o.name == "Block BLUE" && o.activeInHierarchy).Select(o => o.GetComponent<Block>()).ToArray();
         Drop(Get<Block>("Block JOKER"), 3.5f);
         Drop(blues[0], 3.5f);
-        Assert.Equal(2.5f, blues[0].transform.position.y, 3);
+        Assert.Equal(1.5f, blues[0].transform.position.y, 3);
         Drop(blues[1], 2.5f);
         Drop(blues[2], 4.5f);
         Until(() => Count("feedback Success") > 0);
@@ -96,6 +99,15 @@ public class WellTests : SceneTest
         Assert.Equal(1, Count("feedback Success"));
         Assert.Equal(3, Count("feedback Block BLUE"));
         Assert.Equal(1, Count("feedback Block JOKER"));
+
+        // A run up the rightmost column, from the bottom row, explodes too.
+        foreach (GameObject red in Engine.AllObjects.Where(o => o.name == "Block RED" && o.activeInHierarchy).ToArray())
+        {
+            Drop(red.GetComponent<Block>(), 7.5f);
+        }
+        Until(() => Count("feedback Success") > 1);
+        Run("frames 60");
+        Assert.Equal(3, Count("feedback Block RED"));
     }
 
     [Fact]

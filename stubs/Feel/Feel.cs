@@ -1,6 +1,6 @@
-// Stand-in for Feel (MoreMountains): MMFeedbacks plays or resumes the MMFeedback components on its
+// Stand-in for Feel (MoreMountains): MMFeedbacks plays or stops the MMFeedback components on its
 // object and logs it; a sound feedback logs its clip and pitch; an events feedback calls
-// UnityEvents on play and on resume. MMCoroutine.WaitFor waits in scaled time.
+// UnityEvents on play and on stop. MMCoroutine.WaitFor waits in scaled time.
 using System.Collections;
 using System.Globalization;
 using UnityEngine;
@@ -21,11 +21,11 @@ namespace MoreMountains.Feedbacks
             }
         }
 
-        public void ResumeFeedbacks()
+        public void StopFeedbacks()
         {
             foreach (MMFeedback feedback in GetComponents<MMFeedback>())
             {
-                feedback.Resume();
+                feedback.Stop();
             }
         }
     }
@@ -33,7 +33,7 @@ namespace MoreMountains.Feedbacks
     public class MMFeedback : MonoBehaviour
     {
         public virtual void Play(Vector3 position) { }
-        public virtual void Resume() { }
+        public virtual void Stop() { }
     }
 
     public class MMFeedbackMMSoundManagerSound : MMFeedback
@@ -49,10 +49,10 @@ namespace MoreMountains.Feedbacks
     public class MMFeedbackEvents : MMFeedback
     {
         public UnityEvent PlayEvents = new UnityEvent();
-        public UnityEvent ResumeEvents = new UnityEvent();
+        public UnityEvent StopEvents = new UnityEvent();
 
         public override void Play(Vector3 position) => PlayEvents.Invoke();
-        public override void Resume() => ResumeEvents.Invoke();
+        public override void Stop() => StopEvents.Invoke();
     }
 }
 

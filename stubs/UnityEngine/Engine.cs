@@ -193,6 +193,10 @@ namespace UnityEngine
                 }
                 else
                 {
+                    if (mb.m_Awoken && mb.enabled)
+                    {
+                        Call(mb, "OnDisable");
+                    }
                     Halt(mb);
                 }
             }
@@ -264,14 +268,23 @@ namespace UnityEngine
             }
         }
 
+        /// <summary>Destroys a component: a woken behaviour gets OnDisable (if it was enabled) and OnDestroy.</summary>
         private static void Kill(Component c)
         {
-            c.m_Destroyed = true;
-            Components.Remove(c);
             if (c is MonoBehaviour mb)
             {
+                if (mb.m_Awoken && mb.isActiveAndEnabled)
+                {
+                    Call(mb, "OnDisable");
+                }
+                if (mb.m_Awoken)
+                {
+                    Call(mb, "OnDestroy");
+                }
                 Halt(mb);
             }
+            c.m_Destroyed = true;
+            Components.Remove(c);
         }
 
         internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine)

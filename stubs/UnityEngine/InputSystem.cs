@@ -164,6 +164,14 @@ namespace UnityEngine.InputSystem
             }
         }
 
+        /// <summary>Stops the action: it no longer reads the keyboard or fires.</summary>
+        public void Disable()
+        {
+            m_Enabled = false;
+            m_Value = Vector2.zero;
+            InputSystem.s_Enabled.Remove(this);
+        }
+
         public T ReadValue<T>() where T : struct =>
             typeof(T) == typeof(Vector2) ? (T)(object)m_Value : (T)(object)m_Value.magnitude;
 
@@ -242,6 +250,8 @@ namespace UnityEngine.InputSystem
         }
 
         public void Enable() => m_Actions.ForEach(a => a.Enable());
+
+        public void Disable() => m_Actions.ForEach(a => a.Disable());
     }
 }
 

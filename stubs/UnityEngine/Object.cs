@@ -1,6 +1,7 @@
 // Stand-in for Unity's object model (UnityEngine.Object, GameObject, Component, Behaviour,
 // MonoBehaviour, Transform, RectTransform): destroyed objects compare equal to null, Destroy is
-// deferred, Instantiate clones serialized fields, activation runs Awake/OnEnable.
+// deferred, Instantiate clones serialized fields, activation runs Awake/OnEnable, deactivation
+// OnDisable, destruction OnDisable and OnDestroy.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -153,9 +154,9 @@ namespace UnityEngine
                 if (m_Enabled != value)
                 {
                     m_Enabled = value;
-                    if (value && gameObject.activeInHierarchy && this is MonoBehaviour mb && mb.m_Awoken)
+                    if (gameObject.activeInHierarchy && this is MonoBehaviour mb && mb.m_Awoken)
                     {
-                        Engine.Call(mb, "OnEnable");
+                        Engine.Call(mb, value ? "OnEnable" : "OnDisable");
                     }
                 }
             }
