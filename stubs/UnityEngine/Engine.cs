@@ -273,12 +273,12 @@ namespace UnityEngine
         {
             if (c is MonoBehaviour mb)
             {
-                if (mb.m_Awoken && mb.isActiveAndEnabled)
-                {
-                    Call(mb, "OnDisable");
-                }
                 if (mb.m_Awoken)
                 {
+                    if (mb.isActiveAndEnabled)
+                    {
+                        Call(mb, "OnDisable");
+                    }
                     Call(mb, "OnDestroy");
                 }
                 Halt(mb);
