@@ -12,7 +12,7 @@ public class EventCastle4Colors : MonoBehaviour
 
     private void OnTriggerEnter2D(Collider2D collision)
     {
-        if(m_Activate == false && collision.tag == "Player")
+        if(m_Activate == false && collision.tag == Constants.TAG_PLAYER)
         {
             MainLightController.Instance.ChangeIntensity(1f, 1f);
             m_Activate = true;
@@ -21,7 +21,7 @@ public class EventCastle4Colors : MonoBehaviour
 
     private void OnTriggerExit2D(Collider2D collision)
     {
-        if (m_Activate == true && collision.tag == "Player")
+        if (m_Activate == true && collision.tag == Constants.TAG_PLAYER)
         {
             MainLightController.Instance.ChangeIntensity(0.7f, 1f);
             m_Activate = false;

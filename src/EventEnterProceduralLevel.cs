@@ -6,7 +6,7 @@ public class EventEnterProceduralLevel : MonoBehaviour
 
     private void OnTriggerEnter2D(Collider2D collision)
     {
-        if(m_Activate == false && collision.tag == "Player")
+        if(m_Activate == false && collision.tag == Constants.TAG_PLAYER)
         {
             // The next section is placed m_NextLevelHeight units above this trigger.
             LevelGeneratorController.Instance.GenerateNextLevel(transform.position + Vector3.up * m_NextLevelHeight);

@@ -9,7 +9,7 @@ public class EventRemoveLevel : MonoBehaviour
 
     private void OnTriggerEnter2D(Collider2D collision)
     {
-        if (m_Activate == false && collision.tag == "Player")
+        if (m_Activate == false && collision.tag == Constants.TAG_PLAYER)
         {
             Debug.Log("destroy " + transform.parent.name);
             // The inspector value counts from 1 and is passed as a 0-based index.
