@@ -83,7 +83,7 @@ public class LevelGeneratorController : MonoBehaviour
             m_GenerateLevels[2] = go;
             return;
         }
-        Destroy(m_GenerateLevels[0].gameObject);
+        Destroy(m_GenerateLevels[0]);
         m_GenerateLevels[0] = m_GenerateLevels[1];
         m_GenerateLevels[1] = m_GenerateLevels[2];
         m_GenerateLevels[2] = go;
@@ -103,7 +103,7 @@ public class LevelGeneratorController : MonoBehaviour
                 GameObject go = transform.parent.GetChild(i).gameObject;
                 if (go.name == m_StaticLevels[numero].name)
                 {
-                    Destroy(go.gameObject);
+                    Destroy(go);
                     return;
                 }
             }

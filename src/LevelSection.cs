@@ -22,7 +22,7 @@ public class LevelSection : MonoBehaviour
                 }
                 else
                 {
-                    Destroy(m_Variants[i].gameObject);
+                    Destroy(m_Variants[i]);
                 }
             }
         }
