@@ -193,7 +193,7 @@ public class Match3Controller : MonoBehaviour
     /// </summary>
     public void CalculateBlockArray()
     {
-        m_BlockArray = new Block[m_GridSize.x, m_GridSize.x];
+        m_BlockArray = new Block[m_GridSize.x, m_GridSize.y];
         foreach (Block block in m_Blocks)
         {
             if (!block.IsMoving() && !block.IsDestroy())
