@@ -30,8 +30,6 @@ public class ScoreServer
         System.Threading.Thread.Sleep(System.Threading.Timeout.Infinite);
     }
 
-    public void Stop() => m_Listener.Close();
-
     private async Task Serve()
     {
         while (m_Listener.IsListening)

@@ -94,18 +94,10 @@ namespace UnityEngine
 
         public static Vector2 gravity = new Vector2(0, -9.81f);
 
-        public static void IgnoreLayerCollision(int layer1, int layer2, bool ignore = true)
+        public static void IgnoreLayerCollision(int layer1, int layer2)
         {
-            if (ignore)
-            {
-                s_Ignored.Add((layer1, layer2));
-                s_Ignored.Add((layer2, layer1));
-            }
-            else
-            {
-                s_Ignored.Remove((layer1, layer2));
-                s_Ignored.Remove((layer2, layer1));
-            }
+            s_Ignored.Add((layer1, layer2));
+            s_Ignored.Add((layer2, layer1));
         }
 
         public static bool GetIgnoreLayerCollision(int layer1, int layer2) => s_Ignored.Contains((layer1, layer2));
